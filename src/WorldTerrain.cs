@@ -206,7 +206,7 @@ public abstract class WorldTerrain : UpdatableObject {
         // again.
         chunk.dirty = false;
 
-        if (northChunk.edgeLods.south > chunk.lod) { //Has less detail
+        if (northChunk.lod != -1 && northChunk.edgeLods.south > chunk.lod) { //Has less detail
             if (northChunk.lod <= chunk.lod) { //More or same detail
                 northChunk.edgeLods.south = (short)chunk.lod;
                 RegenerateSingleDirtyChunk(x, neighborE);
@@ -215,12 +215,13 @@ public abstract class WorldTerrain : UpdatableObject {
             }
         } else if (northChunk.lod != -1 && chunk.lod > northChunk.edgeLods.south) {
             chunk.edgeLods.north = (short)chunk.lod;
+            northChunk.edgeLods.south = (short)chunk.lod;
             RegenerateSingleDirtyChunk(x, neighborE);
         } else {
             chunk.edgeLods.north = (short)chunk.lod;
         }
 
-        if (eastChunk.edgeLods.west > chunk.lod) { //Has less detail
+        if (eastChunk.lod != -1 && eastChunk.edgeLods.west > chunk.lod) { //Has less detail
             if (eastChunk.lod <= chunk.lod) { //More or same detail
                 eastChunk.edgeLods.west = (short)chunk.lod;
                 RegenerateSingleDirtyChunk(neighborN, z);
@@ -229,12 +230,13 @@ public abstract class WorldTerrain : UpdatableObject {
             }
         } else if (eastChunk.lod != -1 && chunk.lod > eastChunk.edgeLods.west) {
             chunk.edgeLods.east = (short)chunk.lod;
+            eastChunk.edgeLods.west = (short)chunk.lod;
             RegenerateSingleDirtyChunk(neighborN, z);
         } else {
             chunk.edgeLods.east = (short)chunk.lod;
         }
 
-        if (southChunk.edgeLods.north > chunk.lod) { //Has less detail
+        if (southChunk.lod != -1 && southChunk.edgeLods.north > chunk.lod) { //Has less detail
             if (southChunk.lod <= chunk.lod) { //More or same detail
                 southChunk.edgeLods.north = (short)chunk.lod;
                 RegenerateSingleDirtyChunk(x, neighborW);
@@ -243,12 +245,13 @@ public abstract class WorldTerrain : UpdatableObject {
             }
         } else if (southChunk.lod != -1 && chunk.lod > southChunk.edgeLods.north) {
             chunk.edgeLods.south = (short)chunk.lod;
+            southChunk.edgeLods.north = (short)chunk.lod;
             RegenerateSingleDirtyChunk(x, neighborW);
         } else {
             chunk.edgeLods.south = (short)chunk.lod;
         }
 
-        if (westChunk.edgeLods.east > chunk.lod) { //Has less detail
+        if (westChunk.lod != -1 && westChunk.edgeLods.east > chunk.lod) { //Has less detail
             if (westChunk.lod <= chunk.lod) { //More or same detail
                 westChunk.edgeLods.east = (short)chunk.lod;
                 RegenerateSingleDirtyChunk(neighborS, z);
@@ -258,6 +261,7 @@ public abstract class WorldTerrain : UpdatableObject {
             chunk.edgeLods.west = westChunk.edgeLods.east;
         } else if (westChunk.lod != -1 && chunk.lod > westChunk.edgeLods.east) {
             chunk.edgeLods.west = (short)chunk.lod;
+            westChunk.edgeLods.east = (short)chunk.lod;
             RegenerateSingleDirtyChunk(neighborS, z);
         } else {
             chunk.edgeLods.west = (short)chunk.lod;
@@ -293,10 +297,12 @@ public abstract class WorldTerrain : UpdatableObject {
     }
 
     public void MoveObjectToMapCenter(Transform t) {
-        ChunkMap middleChunk = worldChunksMap[chunkRes / 2, chunkRes / 2];
-        Vector3 middleSpot = middleChunk.verts[middleChunk.TilesRes / 2, middleChunk.TilesRes / 2];
+        // Index of the vertex under the map's middle, counted over the whole map.
+        int middleVert = resolution / 2 / vertsMapResRatio;
+        ChunkMap middleChunk = worldChunksMap[middleVert / TilesPerChunk, middleVert / TilesPerChunk];
+        Vector3 middleSpot = middleChunk.verts[middleVert % TilesPerChunk, middleVert % TilesPerChunk];
         // x/z is the middle of the map measured from the origin, not from startPos. y is 3 above
-        // the middle vertex height.
+        // the vertex under that spot.
         Vector3 newPos = new Vector3(resolution / 2f, middleSpot.y + 3, resolution / 2f);
 
         t.position = newPos;

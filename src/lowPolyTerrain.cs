@@ -27,12 +27,10 @@ public class LowPolyTerrain : WorldTerrain {
         int xEnd = xStart + xzLoopMax;
         int zEnd = zStart + xzLoopMax;
 
-        Vector3 tPos = chunk.transformPos;
-
         // Create the verts
         for (int i = xStart; i <= xEnd; i += lod) {
-            // Calculate X world pos
-            float worldX = tPos.x + (i - xStart) * vertsMapResRatio;
+            // Calculate X pos, relative to the chunk like the ChunkMap overload
+            float worldX = (i - xStart) * vertsMapResRatio;
 
             // Vertices are stored x-major, each x column holding vertsPerLine z samples; the
             // triangle indices below depend on this order.
@@ -40,8 +38,8 @@ public class LowPolyTerrain : WorldTerrain {
                 // Calculate y world pos
                 float yPos = heightMap[i, j] * height;
 
-                // Calculate Z world pos
-                float worldZ = tPos.z + (j - zStart) * vertsMapResRatio;
+                // Calculate Z pos
+                float worldZ = (j - zStart) * vertsMapResRatio;
 
                 // heightMap must hold indices up to xEnd and zEnd, one past the chunk, or this
                 // read goes out of range.
@@ -68,7 +66,7 @@ public class LowPolyTerrain : WorldTerrain {
                 int tl = bl + vertsPerLine;
                 int tr = br + vertsPerLine;
 
-                meshData.AddTriangle(bl, tl, tr);
+                meshData.AddTriangle(bl, tr, tl);
                 meshData.AddTriangle(bl, br, tr);
             }
         }
@@ -270,7 +268,7 @@ public class LowPolyTerrain : WorldTerrain {
 
                 z4 = chunkMap.verts[xlod, z];
 
-                GenChunkMeshQuad(meshData, CalcTileType(chunkMap, x, z), z1, z2, z4, z3);
+                GenChunkMeshQuad(meshData, CalcTileType(chunkMap, x, z - lod), z1, z2, z4, z3);
             }
 
             // How far xlod sits past the last coarse north vertex, used to place z4 on the north
@@ -318,7 +316,7 @@ public class LowPolyTerrain : WorldTerrain {
 
                 z3 = chunkMap.verts[x, z];
 
-                GenChunkMeshQuad(meshData, CalcTileType(chunkMap, x, z), z1, z2, z4, z3);
+                GenChunkMeshQuad(meshData, CalcTileType(chunkMap, x, z - lod), z1, z2, z4, z3);
             }
 
             z1 = z3;
@@ -381,7 +379,7 @@ public class LowPolyTerrain : WorldTerrain {
             z4 = chunkMap.verts[xlod, z];
             z3 = chunkMap.verts[x, z];
 
-            GenChunkMeshQuad(meshData, CalcTileType(chunkMap, x, z), z1, z2, z4, z3);
+            GenChunkMeshQuad(meshData, CalcTileType(chunkMap, x, z - lod), z1, z2, z4, z3);
         }
 
         z1 = z3;
