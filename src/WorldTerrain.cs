@@ -120,7 +120,7 @@ public abstract class WorldTerrain : UpdatableObject {
                 Vector3 chunkPos = chunk.centerPos;
                 int levelOfDetail = LevelOfDetail.CalcChunkDetail(chunkPos, playerTransform.position);
 
-                if (levelOfDetail != chunk.lod) {
+                if (levelOfDetail != chunk.lod || levelOfDetail == -1) {
                     if (levelOfDetail == -1) {
                         north.Set(chunkPos.x + resolution, chunkPos.y, chunkPos.z);
                         south.Set(chunkPos.x - resolution, chunkPos.y, chunkPos.z);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UpdateManager;
 using Xunit;
@@ -24,10 +25,14 @@ public class LevelOfDetailTests {
 
     [Fact]
     public void WalksSettleLodsAndSharedEdgesThroughTheFrames() {
-        // A diagonal, across the east edge, across the corner, and back in.
-        Vector3[] places = {
+        // A diagonal, across the east edge, across the corner, and back in; then frame by frame, in
+        // steps shorter than a chunk, from the centre across the south-west corner.
+        List<Vector3> places = new List<Vector3> {
             new Vector3(1400, 0, 1400), new Vector3(2300, 0, 1024), new Vector3(-200, 0, -200), new Vector3(1024, 0, 300)
         };
+        for (int step = 1; step <= 14; step++) {
+            places.Add(new Vector3(1024 - 96 * step, 0, 1024 - 96 * step));
+        }
         try {
             foreach (Vector3 place in places) {
                 Vector3[,][] before = new Vector3[8, 8][];
@@ -59,6 +64,14 @@ public class LevelOfDetailTests {
                             Assert.Equal(chunk.edgeLods.north, north.edgeLods.south);
                         }
                     }
+                }
+            }
+
+            // No chunk stays out of range while a copy of it one map width away lies in range.
+            foreach (TerrainChunk chunk in terrain.chunks) {
+                for (int copy = 0; copy < 9 && chunk.lod == -1; copy++) {
+                    Vector3 moved = chunk.centerPos + new Vector3(2048 * (copy / 3 - 1), 0, 2048 * (copy % 3 - 1));
+                    Assert.Equal(-1, LevelOfDetail.CalcChunkDetail(moved, world.Player.position));
                 }
             }
         } finally {
