@@ -33,9 +33,8 @@ public static class Utility
         
         public override bool Equals(System.Object obj)
         {
-            // Equality is decided by comparing hash codes alone, so any object whose hash matches
-            // counts as equal, whatever its type.
-            if (obj != null && GetHashCode()==obj.GetHashCode())
+            Vector2Int other = obj as Vector2Int;
+            if (other != null && x == other.x && y == other.y)
             {
                 return true;
             }
@@ -76,7 +75,8 @@ public static class Utility
         
         public override bool Equals(System.Object obj)
         {
-            if (obj != null && GetHashCode()==obj.GetHashCode())
+            Vector3Int other = obj as Vector3Int;
+            if (other != null && x == other.x && y == other.y && z == other.z)
             {
                 return true;
             }
@@ -178,9 +178,9 @@ public static class Utility
         vz = br.z - bl.z;
 
         float nx2, ny2, nz2;
-        nx2 = (uy*vz)-(uz*vy);
-        ny2 = (uz*vx)-(ux*vz);
-        nz2 = (ux*vy)-(uy*vx);
+        nx2 = (vy*uz)-(vz*uy);
+        ny2 = (vz*ux)-(vx*uz);
+        nz2 = (vx*uy)-(vy*ux);
         Vector3 normal2 = new Vector3(nx2,ny2,nz2);
         normal2.Normalize();
 

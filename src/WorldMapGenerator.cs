@@ -72,12 +72,12 @@ public class WorldMapGenerator {
 							Vector3 v12 = chunkMap.verts[tileX + 1, tileZ];
 							Vector3 v21 = chunkMap.verts[tileX, tileZ + 1];
 							Vector3 v22 = chunkMap.verts[tileX + 1, tileZ + 1];
-							Vector3 normal = Utility.CalculateQuadNormal(v11, v12, v21, v22);
+							Vector3 normal = Utility.CalculateQuadNormal(v11, v12, v22, v21);
 							normProj.Set(normal.x, 0, normal.z);
 							// Angle between the normal and its horizontal projection, in [0, 90]:
 							// 90 for flat ground, smaller as the slope steepens. Lower values
 							// therefore mean steeper tiles.
-							float aToV = Mathf.Abs(Vector3.Angle(normal, normProj));
+							float aToV = normProj.x == 0 && normProj.z == 0 ? 90 : Mathf.Abs(Vector3.Angle(normal, normProj));
 
 							// Create and populate what will become a map of candidates for biome distribution
 							biomeTiles[x, z] = new WorldMapGenerator.BiomeMapGenerator.BiomeMapTile(aToV, tileHeight, chunkMap.tiles[tileX, tileZ], x, z);

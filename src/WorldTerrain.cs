@@ -74,7 +74,7 @@ public abstract class WorldTerrain : UpdatableObject {
         chunks = new TerrainChunk[chunkRes, chunkRes];
 
         float xzChunkCenter = resolution / chunkRes / 2f;
-        int vertsMapGetIndex = vertsMapResRatio / 2;
+        int vertsMapGetIndex = TilesPerChunk / 2;
 
         //Instantiate a container for each chunk.
         for (int x = 0; x < chunkRes; x++) {
@@ -84,10 +84,12 @@ public abstract class WorldTerrain : UpdatableObject {
                 float chunkOriginZ = z * TerrainChunk.chunkSize + startPos.z;
                 Vector3 chunkOrigin = new Vector3(chunkOriginX, startPos.y, chunkOriginZ);
 
-                // Centres include the middle vertex's x/z offset so the distance checks use the
-                // chunk's real centre.
-                float chunkCenterX = chunkOriginX + xzChunkCenter + worldChunksMap[x, z].verts[vertsMapGetIndex, vertsMapGetIndex].x;
-                float chunkCenterZ = chunkOriginZ + xzChunkCenter + worldChunksMap[x, z].verts[vertsMapGetIndex, vertsMapGetIndex].z;
+                // Centres include the middle vertex's x/z offset, its position less its grid
+                // place, so the distance checks use the chunk's real centre.
+                float chunkCenterX = chunkOriginX + xzChunkCenter + worldChunksMap[x, z].verts[vertsMapGetIndex, vertsMapGetIndex].x
+                    - vertsMapGetIndex * vertsMapResRatio;
+                float chunkCenterZ = chunkOriginZ + xzChunkCenter + worldChunksMap[x, z].verts[vertsMapGetIndex, vertsMapGetIndex].z
+                    - vertsMapGetIndex * vertsMapResRatio;
                 Vector3 chunkCenter = new Vector3(chunkCenterX, 0, chunkCenterZ);
                 int levelOfDetail = LevelOfDetail.CalcChunkDetail(chunkCenter, playerTransform.position);
 

@@ -44,7 +44,10 @@ public class TerrainChunk {
         filter.mesh.uv = meshData.Uv;
         filter.mesh.RecalculateNormals();
 
-        // Create the collision mesh
+        // Create the collision mesh, freeing the one this chunk made last time
+        if (coll.sharedMesh != null) {
+            Object.Destroy(coll.sharedMesh);
+        }
         coll.sharedMesh = null;
         Mesh mesh = new Mesh();
         mesh.vertices = meshData.ColVertices;

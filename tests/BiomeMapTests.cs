@@ -31,7 +31,7 @@ public class BiomeMapTests {
     [Fact]
     public void SteepPatchesBecomeMountainsOnlyWhenLargeEnough() {
         // A raised block of 7 x 7 vertices has a ring of 28 steep tiles; one raised vertex has 4. The
-        // ground rolls gently: a tile with no slope at all would read as the steepest.
+        // ground rolls gently.
         BiomeMapGenerator generator = Generator((x, z) =>
             ((x >= 10 && x <= 16 && z >= 10 && z <= 16) || (x == 40 && z == 40) ? 0.6f : 0.4f) + 0.002f * (x % 2));
         generator.PopulateMountains();

@@ -49,7 +49,12 @@ public class UtilityTests {
         };
         Assert.Equal("a", byCell[new Utility.Vector2Int(1, 2)]);
         Assert.False(byCell.ContainsKey(new Utility.Vector2Int(2, 1)));
-        Assert.Contains(new Utility.Vector3Int(1, 2, 3), new HashSet<Utility.Vector3Int> { new Utility.Vector3Int(1, 2, 3) });
+        // (0, 2 + hashMult) hashes like (1, 2), and an int equal to the hash is no coordinate.
+        Assert.False(byCell.ContainsKey(new Utility.Vector2Int(0, 2 + Utility.hashMult)));
+        Assert.False(new Utility.Vector2Int(1, 2).Equals(new Utility.Vector2Int(1, 2).GetHashCode()));
+        HashSet<Utility.Vector3Int> points = new HashSet<Utility.Vector3Int> { new Utility.Vector3Int(1, 2, 3) };
+        Assert.Contains(new Utility.Vector3Int(1, 2, 3), points);
+        Assert.DoesNotContain(new Utility.Vector3Int(1, 1, 3 + Utility.hashMult), points);
     }
 
     [Fact]
@@ -68,12 +73,12 @@ public class UtilityTests {
 
     [Fact]
     public void QuadNormalTiltsWithTheSlope() {
-        // Corners in the order FillBiomeTilesArray passes them: (x, z), (x + 1, z), (x, z + 1), (x + 1, z + 1).
-        Vector3 flat = Utility.CalculateQuadNormal(new Vector3(0, 1, 0), new Vector3(4, 1, 0), new Vector3(0, 1, 4), new Vector3(4, 1, 4));
-        Assert.Equal(new Vector3(0, 1, 0), flat);
-        Vector3 rising = Utility.CalculateQuadNormal(new Vector3(0, 0, 0), new Vector3(4, 4, 0), new Vector3(0, 0, 4), new Vector3(4, 4, 4));
-        Assert.Equal(-0.7071f, rising.x, 1e-4);
-        Assert.Equal(0.7071f, rising.y, 1e-4);
+        // Corners in the order FillBiomeTilesArray passes them: bl, br, tr, tl.
+        Vector3 flat = Utility.CalculateQuadNormal(new Vector3(0, 1, 0), new Vector3(4, 1, 0), new Vector3(4, 1, 4), new Vector3(0, 1, 4));
+        Assert.Equal(new Vector3(0, -1, 0), flat);
+        Vector3 rising = Utility.CalculateQuadNormal(new Vector3(0, 0, 0), new Vector3(4, 4, 0), new Vector3(4, 4, 4), new Vector3(0, 0, 4));
+        Assert.Equal(0.7071f, rising.x, 1e-4);
+        Assert.Equal(-0.7071f, rising.y, 1e-4);
         Assert.Equal(0, rising.z);
     }
 }

@@ -22,6 +22,11 @@ namespace UnityEngine {
             return (T)original.Copy();
         }
 
+        /// <summary>
+        /// Nothing here holds engine memory, so there is nothing to free.
+        /// </summary>
+        public static void Destroy(Object obj) { }
+
         protected virtual Object Copy() {
             return (Object)MemberwiseClone();
         }
