@@ -7,7 +7,7 @@ public class WorldMapGenerator {
 	// Copies and adjusts WorldTerrain.chunkMap so that it can hold a map of biomes. Will later get into Geomorphing.cs to actually generate the biomes on the real terrain.
 	public class BiomeMapGenerator {
 		// Fields.
-		public WorldMapGenerator.BiomeMapGenerator.BiomeMapTile[,] biomeTiles;
+		public BiomeMapTile[,] biomeTiles;
 		public WorldTerrain worldTerrain;
 		public int tilesRes;
 		public float mountainAllowance1; // Angle in degrees, indicates the angle above which the normal vector (i.e relative to the flat plane, perpendicular to the earth's pole) to a tile can be without it being a mountain.
@@ -80,11 +80,11 @@ public class WorldMapGenerator {
 							float aToV = normProj.x == 0 && normProj.z == 0 ? 90 : Mathf.Abs(Vector3.Angle(normal, normProj));
 
 							// Create and populate what will become a map of candidates for biome distribution
-							biomeTiles[x, z] = new WorldMapGenerator.BiomeMapGenerator.BiomeMapTile(aToV, tileHeight, chunkMap.tiles[tileX, tileZ], x, z);
+							biomeTiles[x, z] = new BiomeMapTile(aToV, tileHeight, chunkMap.tiles[tileX, tileZ], x, z);
 							// A tile this steep is marked as already tried for Mountain, so the
 							// mountain search neither seeds nor grows through it.
 							if (aToV > mountainAllowance2) {
-								biomeTiles[x, z].attemptedBiomes[(int)WorldMapTile.TileType.Mountain] = true;
+								biomeTiles[x, z].attemptedBiomes[WorldMapTile.TileType.Mountain] = true;
 							}
 						}
 					}
@@ -103,7 +103,7 @@ public class WorldMapGenerator {
 			biomeTiles[tilesRes, tilesRes] = biomeTiles[0, 0];
 		}
 
-		public bool MountainTileComp(WorldMapGenerator.BiomeMapGenerator.BiomeMapTile first, WorldMapGenerator.BiomeMapGenerator.BiomeMapTile second) {
+		public bool MountainTileComp(BiomeMapTile first, BiomeMapTile second) {
 			// Heap ordering for mountains: the tile with the smaller angle, i.e. the steeper one,
 			// comes out first.
 			return first.angleToVertical < second.angleToVertical;
@@ -112,7 +112,7 @@ public class WorldMapGenerator {
 		// Whichever has smaller field distance or changes less comp(Tile first, Tile second)
 		private float growBiomeAvgHeight; // Needed for BiomeTileComp, set in GrowHeightedBiome
 		private BiomeMapTile origGrowTile; // Needed for BiomeTileComp when growing water biome. First tile in list that's water, useful to compare heights
-		public bool BiomeTileComp(WorldMapGenerator.BiomeMapGenerator.BiomeMapTile first, WorldMapGenerator.BiomeMapGenerator.BiomeMapTile second) {
+		public bool BiomeTileComp(BiomeMapTile first, BiomeMapTile second) {
 			// Score is height difference from the biome's mid height times 200 plus grid distance
 			// from the seed tile; a height gap of 0.05 weighs as much as 10 tiles of distance.
 			// Lower score comes out of the heap first.
@@ -130,11 +130,11 @@ public class WorldMapGenerator {
 		}
 			
 		// Checks whether a tile is eligible to becoming a mountain
-		protected bool IsTileMountainEligible(WorldMapGenerator.BiomeMapGenerator.BiomeMapTile tile) {
+		protected bool IsTileMountainEligible(BiomeMapTile tile) {
 			// Same test as the seed test in PopulateMountains but against mountainAllowance2, so
 			// once a mountain is seeded below mountainAllowance1 it can spread into gentler slopes
 			// up to mountainAllowance2.
-			return !tile.attemptedBiomes[(int)WorldMapTile.TileType.Mountain]
+			return !tile.attemptedBiomes[WorldMapTile.TileType.Mountain]
 				&& tile.tileInfo.tileType == WorldMapTile.TileType.Unassigned
 				&& tile.angleToVertical <= this.mountainAllowance2; // If it's too low of an angle to vertical, not a mountain. (Remember it's not gradient, can't do < like github link)
 		}
@@ -158,25 +158,25 @@ public class WorldMapGenerator {
 				neighbour = biomeTiles[rightX, tileZ];
 				if (IsTileMountainEligible(neighbour)) {
 					// Marked before pushing so a tile reached from two sides is queued only once.
-					neighbour.attemptedBiomes[(int)WorldMapTile.TileType.Mountain] = true;
+					neighbour.attemptedBiomes[WorldMapTile.TileType.Mountain] = true;
 					tilesHeap.Push(neighbour);
 					totalTiles.Add(neighbour);
 				}
 				neighbour = biomeTiles[tileX, topZ];
 				if (IsTileMountainEligible(neighbour)) {
-					neighbour.attemptedBiomes[(int)WorldMapTile.TileType.Mountain] = true;
+					neighbour.attemptedBiomes[WorldMapTile.TileType.Mountain] = true;
 					tilesHeap.Push(neighbour);
 					totalTiles.Add(neighbour);
 				}
 				neighbour = biomeTiles[leftX, tileZ];
 				if (IsTileMountainEligible(neighbour)) {
-					neighbour.attemptedBiomes[(int)WorldMapTile.TileType.Mountain] = true;
+					neighbour.attemptedBiomes[WorldMapTile.TileType.Mountain] = true;
 					tilesHeap.Push(neighbour);
 					totalTiles.Add(neighbour);
 				}
 				neighbour = biomeTiles[tileX, botZ];
 				if (IsTileMountainEligible(neighbour)) {
-					neighbour.attemptedBiomes[(int)WorldMapTile.TileType.Mountain] = true;
+					neighbour.attemptedBiomes[WorldMapTile.TileType.Mountain] = true;
 					tilesHeap.Push(neighbour);
 					totalTiles.Add(neighbour);
 				}
@@ -206,12 +206,12 @@ public class WorldMapGenerator {
 					BiomeMapTile currTile = biomeTiles[i, j];
 					// Seeds need the stricter mountainAllowance1, so only the steepest unassigned
 					// tiles start a mountain.
-					if (!currTile.attemptedBiomes[(int)WorldMapTile.TileType.Mountain]
+					if (!currTile.attemptedBiomes[WorldMapTile.TileType.Mountain]
 						&& currTile.tileInfo.tileType == WorldMapTile.TileType.Unassigned
 						&& currTile.angleToVertical <= this.mountainAllowance1
 					) {
 						// Found a candidate. Push it to heap, it's the only one at this time. Then we grow the mountain if it's big enough
-						currTile.attemptedBiomes[(int)WorldMapTile.TileType.Mountain] = true;
+						currTile.attemptedBiomes[WorldMapTile.TileType.Mountain] = true;
 						tilesHeap.Push(currTile);
 
 						// Then, we can add it to the total list
@@ -228,7 +228,7 @@ public class WorldMapGenerator {
 		} // PopulateMountains()
 
 		// Checks whether a tile is eligible to becoming a sub-biome of type biome.tileType. This is simply so we can pass it's address to GrowBiome() instead of writing an if statement
-		public bool IsValidBiomeTile(WorldMapGenerator.BiomeMapGenerator.BiomeMapTile tile, WorldMapGenerator.BiomeMapGenerator.BiomeGenParam biome, byte wantedTileType = (byte)WorldMapTile.TileType.Unassigned) {
+		public bool IsValidBiomeTile(BiomeMapTile tile, BiomeGenParam biome, byte wantedTileType = WorldMapTile.TileType.Unassigned) {
 			// Heights are checked through MinHeight and MaxHeight, so a SubBiomeGenParam accepts
 			// any height in [0, 1].
 			return !tile.attemptedBiomes[biome.tileType] 
@@ -239,7 +239,7 @@ public class WorldMapGenerator {
 		/// Water ignores wantedTileType and current type, so it can spread over tiles already
 		/// assigned to other biomes as long as they lie no higher than the seed tile.
 		/// </summary>
-		public bool IsValidWaterTile(WorldMapGenerator.BiomeMapGenerator.BiomeMapTile tile, WorldMapGenerator.BiomeMapGenerator.BiomeGenParam biome, byte wantedTileType = (byte)WorldMapTile.TileType.Unassigned) {
+		public bool IsValidWaterTile(BiomeMapTile tile, BiomeGenParam biome, byte wantedTileType = WorldMapTile.TileType.Unassigned) {
 			return !tile.attemptedBiomes[biome.tileType] 
 				&& tile.height <= origGrowTile.height; // Must be below the origGrowTile
 		}
@@ -247,14 +247,13 @@ public class WorldMapGenerator {
 		// ASSUMPTION: minHeight and maxHeight don't matter if you were dealing with a subBiome
 		// Assumes the tile at tilesHeap front will be turned into type.
 		// Expects tilesHeap and totalTiles to be clear, reftilesHeapparams to be such that biome is ok
-		public bool GrowBiome(BiomeGenParam biome, Heap<BiomeMapTile> tilesHeap, List<BiomeMapTile> totalTiles, IsTileBiomeEligible tileEligibleFunc, byte wantedTileType = (byte)WorldMapTile.TileType.Unassigned) {
+		public bool GrowBiome(BiomeGenParam biome, Heap<BiomeMapTile> tilesHeap, List<BiomeMapTile> totalTiles, IsTileBiomeEligible tileEligibleFunc, byte wantedTileType = WorldMapTile.TileType.Unassigned) {
 			// Variables
 			origGrowTile = tilesHeap.Get(0);
 			// origGrowTile is read by BiomeTileComp and IsValidWaterTile, so it must be set before
 			// any neighbour is tested or pushed.
 			origGrowTile.attemptedBiomes[biome.tileType] = true;
 			totalTiles.Add(origGrowTile);
-			int tilesLength = this.tilesRes;
 
 			// Iterate, total of maxTiles iterations
 			while (!tilesHeap.IsEmpty() && totalTiles.Count < biome.maxTiles) { 
@@ -267,8 +266,8 @@ public class WorldMapGenerator {
 				int topZ = tileZ + 1;
 				// Same wrapping as GrowMountain: right and top rely on the extra row and column of
 				// biomeTiles.
-				int leftX = tileX != 0 ? tileX - 1 : tilesLength - 1;
-				int botZ = tileZ != 0 ? tileZ - 1 : tilesLength - 1;
+				int leftX = tileX != 0 ? tileX - 1 : tilesRes - 1;
+				int botZ = tileZ != 0 ? tileZ - 1 : tilesRes - 1;
 
 				// Check and push
 				BiomeMapTile neighbour;
@@ -327,7 +326,7 @@ public class WorldMapGenerator {
 			// The start tile becomes origGrowTile inside GrowBiome.
 			tilesHeap.Push(this.biomeTiles[xStart, zStart]);
 			// Grow biome
-			bool bigEnough = GrowBiome(biome, tilesHeap, totalTiles, new IsTileBiomeEligible(IsValidBiomeTile), (byte)WorldMapTile.TileType.Unassigned);
+			bool bigEnough = GrowBiome(biome, tilesHeap, totalTiles, new IsTileBiomeEligible(IsValidBiomeTile), WorldMapTile.TileType.Unassigned);
 
 			// A sub-biome is only tried inside a parent region that was assigned, and only while
 			// its own instance cap allows.
@@ -408,12 +407,12 @@ public class WorldMapGenerator {
 				for (int j = 0; j < tilesRes; j++) {
 					// Tiles claimed by an earlier region, including mountains, are skipped, so the
 					// scan seeds only leftovers.
-					if (biomeTiles[i, j].tileInfo.tileType == (byte)WorldMapTile.TileType.Unassigned) {
+					if (biomeTiles[i, j].tileInfo.tileType == WorldMapTile.TileType.Unassigned) {
 
 						HeightedBiomeGenParam biomeParam = PickValidBiome(biomeTiles[i, j].height, validBiomes);
 						// Water grows by the below-the-seed rule rather than the height-range
 						// rule.
-						if (biomeParam.tileType == (byte)WorldMapTile.TileType.Water) {
+						if (biomeParam.tileType == WorldMapTile.TileType.Water) {
 							tilesHeap.Push(biomeTiles[i, j]);
 							GrowBiome(biomeParam, tilesHeap, totalTiles, new IsTileBiomeEligible(IsValidWaterTile));
 						} else {
@@ -433,10 +432,10 @@ public class WorldMapGenerator {
 			int lastPos = tilesRes - 1;
 			// Second pass: tiles still unassigned after growth take the most common type among
 			// their four wrapped neighbours.
-			int[] neighbourWeights = new int[(int)WorldMapTile.TileType.TotalBiomes];
+			int[] neighbourWeights = new int[WorldMapTile.TileType.TotalBiomes];
 			for (int i = 0; i < tilesRes; i++) {
 				for (int j = 0; j < tilesRes; j++) {
-					if (biomeTiles[i, j].tileInfo.tileType == (byte)WorldMapTile.TileType.Unassigned) {
+					if (biomeTiles[i, j].tileInfo.tileType == WorldMapTile.TileType.Unassigned) {
 						for (int k = 0; k < neighbourWeights.Length; k++) {
 							neighbourWeights[k] = 0;
 						}
@@ -447,16 +446,16 @@ public class WorldMapGenerator {
 						int botZ = j != 0 ? j - 1 : lastPos;
 						// Neighbours already filled in earlier in this loop count with their new
 						// type, so results depend on scan order.
-						neighbourWeights[(int)biomeTiles[rightX, j].tileInfo.tileType]++;
-						neighbourWeights[(int)biomeTiles[leftX, j].tileInfo.tileType]++;
-						neighbourWeights[(int)biomeTiles[i, topZ].tileInfo.tileType]++;
-						neighbourWeights[(int)biomeTiles[i, botZ].tileInfo.tileType]++;
+						neighbourWeights[biomeTiles[rightX, j].tileInfo.tileType]++;
+						neighbourWeights[biomeTiles[leftX, j].tileInfo.tileType]++;
+						neighbourWeights[biomeTiles[i, topZ].tileInfo.tileType]++;
+						neighbourWeights[biomeTiles[i, botZ].tileInfo.tileType]++;
 
 						int max = 0;
-						byte maxIndex = (byte)WorldMapTile.TileType.Mountain; // Default to mountain when no neighbour has an assigned biome
+						byte maxIndex = WorldMapTile.TileType.Mountain; // Default to mountain when no neighbour has an assigned biome
 						for (byte k = 0; k < neighbourWeights.Length; k++) {
 							// Unassigned neighbours never win; ties keep the lower type index.
-							if (max < neighbourWeights[k] && k != (int)WorldMapTile.TileType.Unassigned) {
+							if (max < neighbourWeights[k] && k != WorldMapTile.TileType.Unassigned) {
 								max = neighbourWeights[k];
 								maxIndex = k;
 							}
@@ -472,7 +471,7 @@ public class WorldMapGenerator {
 		public void PopulateObjects() {
 			for (int i = 0; i < tilesRes; i++) {
 				for (int j = 0; j < tilesRes; j++) {
-					if (biomeTiles[i, j].tileInfo.tileType == (byte)WorldMapTile.TileType.Grasslands) {
+					if (biomeTiles[i, j].tileInfo.tileType == WorldMapTile.TileType.Grasslands) {
 						// Put a tree here. Obvious debugging stuff
 						float val = Random.Range(0f, 1f);
 						// About one grassland tile in five gets a tree.
@@ -500,7 +499,7 @@ public class WorldMapGenerator {
 			public int z;
 
 			public BiomeMapTile(float aToV, float h, WorldMapTile tile, int xPos, int zPos) {
-				attemptedBiomes = new bool[(int)WorldMapTile.TileType.TotalBiomes];
+				attemptedBiomes = new bool[WorldMapTile.TileType.TotalBiomes];
 				angleToVertical = aToV;
 				height = h;
 				tileInfo = tile;
@@ -569,7 +568,7 @@ public class WorldMapGenerator {
 		/// <summary>
 		/// Matches IsValidBiomeTile and IsValidWaterTile so GrowBiome can take either growth rule.
 		/// </summary>
-		public delegate bool IsTileBiomeEligible(BiomeMapTile tile, BiomeGenParam biome, byte wantedTileType = (byte)WorldMapTile.TileType.Unassigned);
+		public delegate bool IsTileBiomeEligible(BiomeMapTile tile, BiomeGenParam biome, byte wantedTileType = WorldMapTile.TileType.Unassigned);
 	} // BiomeMapGenerator
 		
 	// Class that has methods related to height map generation. 
@@ -638,7 +637,7 @@ public class WorldMapGenerator {
 					float alpha_11 = noiseArray[(k + 1) % tilesX, (l + 1) % tilesY];
 
 					for (int i = kIncr; i < kMax; i++) {
-						float ratioX = (float)((float)(i - kIncr) / (float)distX);
+						float ratioX = (float)(i - kIncr) / distX;
 						// Smoothstep weights avoid visible creases at lattice lines that plain
 						// linear blending would leave.
 						float alpha_x = Interpolate.SmoothstepInterpolate(ratioX);
@@ -646,7 +645,7 @@ public class WorldMapGenerator {
 						float interB = alpha_01 * (1 - alpha_x) + alpha_11 * alpha_x;
 
 						for (int j = lIncr; j < lMax; j++) {
-							float ratioZ = (float)((float)(j - lIncr) / (float)distY);
+							float ratioZ = (float)(j - lIncr) / distY;
 							float alpha_y = Interpolate.SmoothstepInterpolate(ratioZ);
 							float lerped = interA * (1 - alpha_y) + interB * alpha_y;
 							// Each call adds to heightMap rather than overwriting, so octaves
