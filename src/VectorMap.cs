@@ -124,12 +124,12 @@ public class VectorMap
 	{
 		// With vectorMapResRatio 4, each chunk spans 64 tiles and 65 verts, so neighbouring chunks
 		// share their edge row.
-		int chunkTileRes = 256 / vectorMapResRatio; // 256 * 256을 원하는 chunkRes로 나누었을때 / 균등분배 하려면 vectorMapResRatio로 나누어야함
+		int chunkTileRes = TerrainChunk.chunkSize / vectorMapResRatio; // 256 * 256을 원하는 chunkRes로 나누었을때 / 균등분배 하려면 vectorMapResRatio로 나누어야함
 		int chunkVertRes = chunkTileRes + 1; // 균등 분배시 chunk가 한칸씩 겹치면서 생성.
 
 		// Subtracting half the maximum centres the offset: a stored 0..1 offset becomes
 		// -xzOffsetMax/2..+xzOffsetMax/2.
-		float tileOffset = (float) xzOffsetMax / 2;
+		float tileOffset = xzOffsetMax / 2;
 
 		ChunkMap[,] vertMaps = new ChunkMap[chunkRes, chunkRes];
 		for(int cx = 0; cx < chunkRes; ++cx)
@@ -143,7 +143,7 @@ public class VectorMap
 				int baseVectorMapZ = cz * chunkTileRes;
 				for(int x = 0; x < chunkVertRes; ++x)
 				{
-					float vx = (float) (x * vectorMapResRatio);
+					float vx = x * vectorMapResRatio;
 					
 					for(int z = 0; z < chunkVertRes; ++z)
 					{
@@ -154,7 +154,7 @@ public class VectorMap
 
 						float verY = tile.height * heightMax;
 		
-						float verZ = (float) (z * vectorMapResRatio) + (tile.zOff * xzOffsetMax) - tileOffset;
+						float verZ = z * vectorMapResRatio + (tile.zOff * xzOffsetMax) - tileOffset;
 
 						vertMap.verts[x, z] = new Vector3(verX, verY, verZ);
 					}
