@@ -86,12 +86,11 @@ public class LowPolyTerrain : WorldTerrain {
     /// </summary>
     protected void CalculateVertPoints(int x, int z, VectorMap vectorMap, ref float vertX, out float vertY,
         ref float vertZ) {
-        float negOrHeight, offsetType, widthTexIndex;
-        vectorMap.GetTileInfo(x, z, out negOrHeight, out offsetType, out widthTexIndex);
-        // offsetType shifts along x and widthTexIndex along z, whatever their names suggest.
-        vertX += offsetType * xzOffset - xzOffsetHalf;
-        vertY = negOrHeight * height;
-        vertZ += widthTexIndex * xzOffset - xzOffsetHalf;
+        float tileHeight, xOff, zOff;
+        vectorMap.GetTileInfo(x, z, out tileHeight, out xOff, out zOff);
+        vertX += xOff * xzOffset - xzOffsetHalf;
+        vertY = tileHeight * height;
+        vertZ += zOff * xzOffset - xzOffsetHalf;
     }
 
     protected byte CalcTileType(ChunkMap chunkMap, int x, int z) {
@@ -120,91 +119,91 @@ public class LowPolyTerrain : WorldTerrain {
         // AddUv is called once per triangle, three times, with two uvs each time, so six uvs match
         // the six vertices. The x values select a colour column in the material texture.
         switch (tileType) {
-            case 1:
+            case WorldMapTile.TileType.Water:
                 uv1 = new Vector2(0.05f, 0);
                 uv2 = new Vector2(0.0333333351f, 1);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 break;
-            case 2:
+            case WorldMapTile.TileType.Forest:
                 uv1 = new Vector2(0.133333340f, 0);
                 uv2 = new Vector2(0.116666675f, 1);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 break;
-            case 3:
+            case WorldMapTile.TileType.HauntedForest:
                 uv1 = new Vector2(0.216666672f, 0);
                 uv2 = new Vector2(0.2f, 1);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 break;
-            case 4:
+            case WorldMapTile.TileType.Jungle:
                 uv1 = new Vector2(0.3f, 0);
                 uv2 = new Vector2(0.283333331f, 1);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 break;
-            case 5:
+            case WorldMapTile.TileType.Highlands:
                 uv1 = new Vector2(0.383333355f, 0);
                 uv2 = new Vector2(0.366666645f, 1);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 break;
-            case 6:
+            case WorldMapTile.TileType.Tundra:
                 uv1 = new Vector2(0.466666669f, 0);
                 uv2 = new Vector2(0.45f, 1);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 break;
-            case 7:
+            case WorldMapTile.TileType.Desert:
                 uv1 = new Vector2(0.55f, 0);
                 uv2 = new Vector2(0.533333302f, 1);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 break;
-            case 8:
+            case WorldMapTile.TileType.Grasslands:
                 uv1 = new Vector2(0.633333325f, 0);
                 uv2 = new Vector2(0.616666675f, 1);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 break;
-            case 9:
+            case WorldMapTile.TileType.CrystalForest:
                 uv1 = new Vector2(0.716666663f, 0);
                 uv2 = new Vector2(0.7f, 1);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 break;
-            case 10:
+            case WorldMapTile.TileType.Volcano:
                 uv1 = new Vector2(0.8f, 0);
                 uv2 = new Vector2(0.783333361f, 1);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 break;
-            case 11:
+            case WorldMapTile.TileType.Barelands:
                 uv1 = new Vector2(0.883333325f, 0);
                 uv2 = new Vector2(0.866666734f, 1);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 break;
-            case 12:
+            case WorldMapTile.TileType.Mountain:
                 uv1 = new Vector2(0.966666639f, 0);
                 uv2 = new Vector2(0.95f, 1);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 meshData.AddUv(uv1, uv2);
                 break;
-            // Any tile type outside 1 to 12 takes the colour of type 11.
+            // Any other tile type takes the colour of Barelands.
             default:
                 uv1 = new Vector2(0.883333325f, 0);
                 uv2 = new Vector2(0.866666734f, 1);
@@ -225,7 +224,7 @@ public class LowPolyTerrain : WorldTerrain {
         int lod = chunk.lod;
         // Kept as a float so the first interpolation fraction, lod / west (or east), is not cut
         // down by integer division.
-        float pillowPow = chunk.lod;
+        float floatLod = chunk.lod;
         int xlod = x + lod;
         Vector3 z1, z2, z3, z4;
 
@@ -244,7 +243,7 @@ public class LowPolyTerrain : WorldTerrain {
 
             // oldZ1 and oldZ3 are the west neighbour's neighbouring coarse vertices along z, and
             // z3 slides between them.
-            z3 = Vector3.Lerp(oldZ1, oldZ3, pillowPow / chunk.edgeLods.west);
+            z3 = Vector3.Lerp(oldZ1, oldZ3, floatLod / chunk.edgeLods.west);
             z4 = chunkMap.verts[xlod, lod];
 
             GenChunkMeshQuad(meshData, CalcTileType(chunkMap, x, 0), z1, z2, z4, z3);
@@ -295,7 +294,7 @@ public class LowPolyTerrain : WorldTerrain {
             Vector3 oldZ2 = z2;
             Vector3 oldZ4 = chunkMap.verts[xlod, chunk.edgeLods.east];
 
-            z4 = Vector3.Lerp(oldZ2, oldZ4, pillowPow / chunk.edgeLods.east);
+            z4 = Vector3.Lerp(oldZ2, oldZ4, floatLod / chunk.edgeLods.east);
             z3 = chunkMap.verts[x, lod];
 
             GenChunkMeshQuad(meshData, CalcTileType(chunkMap, xzLoopMax, 0), z1, z2, z4, z3);
