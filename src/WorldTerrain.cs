@@ -183,26 +183,24 @@ public abstract class WorldTerrain : UpdatableObject {
     /// recursive call.
     /// </summary>
     protected void RegenerateSingleDirtyChunk(int x, int z) {
-        // The names look swapped: neighborN wraps x and neighborE wraps z. The chunk lookups below
-        // use them as they are.
-        int neighborN = (x + 1) % chunkRes;
-        int neighborE = (z + 1) % chunkRes;
-        int neighborS = x - 1;
-        int neighborW = z - 1;
-
-        if (neighborS < 0) {
-            neighborS = chunkRes - 1;
-        }
+        int neighborE = (x + 1) % chunkRes;
+        int neighborN = (z + 1) % chunkRes;
+        int neighborW = x - 1;
+        int neighborS = z - 1;
 
         if (neighborW < 0) {
             neighborW = chunkRes - 1;
         }
 
+        if (neighborS < 0) {
+            neighborS = chunkRes - 1;
+        }
+
         TerrainChunk chunk = chunks[x, z];
-        TerrainChunk northChunk = chunks[x, neighborE];
-        TerrainChunk eastChunk = chunks[neighborN, z];
-        TerrainChunk southChunk = chunks[x, neighborW];
-        TerrainChunk westChunk = chunks[neighborS, z];
+        TerrainChunk northChunk = chunks[x, neighborN];
+        TerrainChunk eastChunk = chunks[neighborE, z];
+        TerrainChunk southChunk = chunks[x, neighborS];
+        TerrainChunk westChunk = chunks[neighborW, z];
 
         // Cleared before recursing so that calls reaching back to this chunk do not mark it dirty
         // again.
@@ -211,14 +209,14 @@ public abstract class WorldTerrain : UpdatableObject {
         if (northChunk.lod != -1 && northChunk.edgeLods.south > chunk.lod) { //Has less detail
             if (northChunk.lod <= chunk.lod) { //More or same detail
                 northChunk.edgeLods.south = (short)chunk.lod;
-                RegenerateSingleDirtyChunk(x, neighborE);
+                RegenerateSingleDirtyChunk(x, neighborN);
             } else { //No more detail
                 chunk.edgeLods.north = northChunk.edgeLods.south;
             }
         } else if (northChunk.lod != -1 && chunk.lod > northChunk.edgeLods.south) {
             chunk.edgeLods.north = (short)chunk.lod;
             northChunk.edgeLods.south = (short)chunk.lod;
-            RegenerateSingleDirtyChunk(x, neighborE);
+            RegenerateSingleDirtyChunk(x, neighborN);
         } else {
             chunk.edgeLods.north = (short)chunk.lod;
         }
@@ -226,14 +224,14 @@ public abstract class WorldTerrain : UpdatableObject {
         if (eastChunk.lod != -1 && eastChunk.edgeLods.west > chunk.lod) { //Has less detail
             if (eastChunk.lod <= chunk.lod) { //More or same detail
                 eastChunk.edgeLods.west = (short)chunk.lod;
-                RegenerateSingleDirtyChunk(neighborN, z);
+                RegenerateSingleDirtyChunk(neighborE, z);
             } else { //No more detail
                 chunk.edgeLods.east = eastChunk.edgeLods.west;
             }
         } else if (eastChunk.lod != -1 && chunk.lod > eastChunk.edgeLods.west) {
             chunk.edgeLods.east = (short)chunk.lod;
             eastChunk.edgeLods.west = (short)chunk.lod;
-            RegenerateSingleDirtyChunk(neighborN, z);
+            RegenerateSingleDirtyChunk(neighborE, z);
         } else {
             chunk.edgeLods.east = (short)chunk.lod;
         }
@@ -241,14 +239,14 @@ public abstract class WorldTerrain : UpdatableObject {
         if (southChunk.lod != -1 && southChunk.edgeLods.north > chunk.lod) { //Has less detail
             if (southChunk.lod <= chunk.lod) { //More or same detail
                 southChunk.edgeLods.north = (short)chunk.lod;
-                RegenerateSingleDirtyChunk(x, neighborW);
+                RegenerateSingleDirtyChunk(x, neighborS);
             } else { //No more detail
                 chunk.edgeLods.south = southChunk.edgeLods.north;
             }
         } else if (southChunk.lod != -1 && chunk.lod > southChunk.edgeLods.north) {
             chunk.edgeLods.south = (short)chunk.lod;
             southChunk.edgeLods.north = (short)chunk.lod;
-            RegenerateSingleDirtyChunk(x, neighborW);
+            RegenerateSingleDirtyChunk(x, neighborS);
         } else {
             chunk.edgeLods.south = (short)chunk.lod;
         }
@@ -256,7 +254,7 @@ public abstract class WorldTerrain : UpdatableObject {
         if (westChunk.lod != -1 && westChunk.edgeLods.east > chunk.lod) { //Has less detail
             if (westChunk.lod <= chunk.lod) { //More or same detail
                 westChunk.edgeLods.east = (short)chunk.lod;
-                RegenerateSingleDirtyChunk(neighborS, z);
+                RegenerateSingleDirtyChunk(neighborW, z);
             }
             // Unlike the other three sides, this always takes the west neighbour's edge lod,
             // including right after it was set to this chunk's lod.
@@ -264,7 +262,7 @@ public abstract class WorldTerrain : UpdatableObject {
         } else if (westChunk.lod != -1 && chunk.lod > westChunk.edgeLods.east) {
             chunk.edgeLods.west = (short)chunk.lod;
             westChunk.edgeLods.east = (short)chunk.lod;
-            RegenerateSingleDirtyChunk(neighborS, z);
+            RegenerateSingleDirtyChunk(neighborW, z);
         } else {
             chunk.edgeLods.west = (short)chunk.lod;
         }
