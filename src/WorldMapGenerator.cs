@@ -693,9 +693,9 @@ public class WorldMapGenerator {
 		// Simply blur equally distributed
 		public static void ApplySmoothing(Texture2D heightMap) {
 			float[,] texHeights = new float[heightMap.width, heightMap.height];
+			float mid;
 			float inner;
-			float intermediate;
-			float total;
+			float outer;
 			int xLen = heightMap.width - 1;
 			int zLen = heightMap.height - 1;
 
@@ -708,21 +708,21 @@ public class WorldMapGenerator {
 						// neighbours.
 						texHeights[x, z] = CalcSmoothEdgePixel(heightMap, x, z);
 					} else {
-						// 1/4 * mid + 1/8 * inner + 1/16 * intermediate
-						inner = heightMap.GetPixel(x, z).r / 4;
-						intermediate = (
+						// 1/4 * mid + 1/8 * inner + 1/16 * outer
+						mid = heightMap.GetPixel(x, z).r / 4;
+						inner = (
 							heightMap.GetPixel(x + 1, z).r
 							+ heightMap.GetPixel(x - 1, z).r
 							+ heightMap.GetPixel(x, z + 1).r
 							+ heightMap.GetPixel(x, z - 1).r
 							) / 8;
-						total = (
+						outer = (
 							heightMap.GetPixel(x + 1, z + 1).r
 							+ heightMap.GetPixel(x - 1, z + 1).r
 							+ heightMap.GetPixel(x + 1, z - 1).r
 							+ heightMap.GetPixel(x - 1, z - 1).r
 							) / 16;
-						texHeights[x, z] = inner + total + intermediate;
+						texHeights[x, z] = mid + outer + inner;
 					}
 				}
 			}
@@ -744,9 +744,9 @@ public class WorldMapGenerator {
 
 		// Calculates new pixel heights, while changing them
 		public static void ApplySmoothing2(Texture2D heightMap) {
-			float top;
 			float mid;
-			float down;
+			float inner;
+			float outer;
 			int xLen = heightMap.width - 1;
 			int zLen = heightMap.height - 1;
 			for (int x = 0; x < heightMap.width; x++) {
@@ -761,22 +761,22 @@ public class WorldMapGenerator {
 						// already smoothed neighbours, unlike ApplySmoothing.
 						heightMap.SetPixel(x, z, originalColor);
 					} else {
-						// 1/4 * mid + 1/8 * inner + 1/16 * intermediate
-						top = heightMap.GetPixel(x, z).r / 4;
-						mid = (
+						// 1/4 * mid + 1/8 * inner + 1/16 * outer
+						mid = heightMap.GetPixel(x, z).r / 4;
+						inner = (
 							heightMap.GetPixel(x + 1, z).r
 							+ heightMap.GetPixel(x - 1, z).r
 							+ heightMap.GetPixel(x, z + 1).r
 							+ heightMap.GetPixel(x, z - 1).r
 							) / 8;
-						down = (
+						outer = (
 							heightMap.GetPixel(x + 1, z + 1).r
 							+ heightMap.GetPixel(x - 1, z + 1).r
 							+ heightMap.GetPixel(x + 1, z - 1).r
 							+ heightMap.GetPixel(x - 1, z - 1).r
 							) / 16;
 						Color originalColor = heightMap.GetPixel(x, z);
-						originalColor.r = top + down + mid;
+						originalColor.r = mid + outer + inner;
 						originalColor.g = originalColor.r;
 						originalColor.b = originalColor.r;
 						heightMap.SetPixel(x, z, originalColor);
